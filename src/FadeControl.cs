@@ -104,6 +104,8 @@ public class FadeControl : MonoBehaviour
 
     public void ReloadLevel()
     {
+        // A restart from the pause menu must not carry the paused time into the new scene.
+        Time.timeScale = 1;
         SceneManager.LoadScene("GameScene");
     }
     public void FadeOn(bool white)

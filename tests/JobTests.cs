@@ -233,19 +233,19 @@ public class JobTests : Play
     public void VolumeSettings()
     {
         Start("MenuScene");
-        Do("slider music 0.5", "slider effects 0.25");
+        Do("slider music 0.75", "slider effects 0.25");
         Assert.True(Scenes.Mixer.GetFloat("Music", out float music));
-        Assert.Equal(-6.02f, music, 2);
+        Assert.Equal(-2.5f, music, 2);
         Assert.True(Scenes.Mixer.GetFloat("Effects", out float effects));
         Assert.Equal(-12.04f, effects, 2);
 
         PlayerPrefs.path = PlayerPrefs.path;
         Start("MenuScene");
         Do("frames 1");
-        Assert.Equal(0.5f, AudioSettings.instance.MusicVolume);
+        Assert.Equal(0.75f, Scenes.Sliders["music"].value);
         Assert.Equal(0.25f, Scenes.Sliders["effects"].value);
         Scenes.Mixer.GetFloat("Music", out music);
-        Assert.Equal(-6.02f, music, 2);
+        Assert.Equal(-2.5f, music, 2);
     }
 
     [Fact]

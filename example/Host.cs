@@ -61,7 +61,7 @@ public static class Host
                     slider.value = Number(words[2]);
                     break;
                 default:
-                    Console.WriteLine("error: not a command here: " + line);
+                    Console.WriteLine("error: no such command, or its button or slider is not shown: " + line);
                     break;
             }
         }
@@ -86,6 +86,10 @@ public static class Host
             Scenes.Mixer.GetFloat("Effects", out float effectsDb);
             AudioSettings volumes = AudioSettings.instance;
             return Invariant($"camera {Camera.main.transform.position} | back {(Scenes.BackButton.activeSelf ? "shown" : "hidden")} | music {music} | volume music {volumes.MusicVolume:F2} ({musicDb:F1} dB) effects {volumes.EffectsVolume:F2} ({effectsDb:F1} dB)");
+        }
+        if (Scenes.Bird == null)
+        {
+            return "no scene";
         }
         Animator animator = Scenes.BirdAnimator;
         float turn = (Quaternion.Inverse(Scenes.HeadRest) * Scenes.Head.localRotation).eulerAngles.y;

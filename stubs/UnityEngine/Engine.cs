@@ -33,10 +33,9 @@ namespace UnityEngine
                 LoadScene();
             }
             List<MonoBehaviour> ordered = behaviours.OrderBy(b => b.executionOrder).ToList();
-            foreach (MonoBehaviour behaviour in ordered.Where(b => b.live && !b.started))
+            foreach (MonoBehaviour behaviour in ordered.Where(b => b.live))
             {
-                behaviour.started = true;
-                behaviour.Send("Start");
+                Begin(behaviour);
             }
             Physics.SendTriggerMessages();
             Send(ordered, "Update");
@@ -76,10 +75,24 @@ namespace UnityEngine
             Input.axes.Clear();
         }
 
+        /// <summary>
+        /// Start runs once, before the behaviour's first Update, even for one that came into play
+        /// during the frame.
+        /// </summary>
+        private static void Begin(MonoBehaviour behaviour)
+        {
+            if (!behaviour.started)
+            {
+                behaviour.started = true;
+                behaviour.Send("Start");
+            }
+        }
+
         private static void Send(List<MonoBehaviour> ordered, string message)
         {
-            foreach (MonoBehaviour behaviour in ordered)
+            foreach (MonoBehaviour behaviour in ordered.Where(b => b.live))
             {
+                Begin(behaviour);
                 if (behaviour.live)
                 {
                     behaviour.Send(message);

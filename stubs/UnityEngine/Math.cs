@@ -177,8 +177,7 @@ namespace UnityEngine
 
         private static float Degrees(double radians)
         {
-            double degrees = radians * 180.0 / Math.PI;
-            return (float)(degrees < 0.0 ? degrees + 360.0 : degrees);
+            return (float)((radians * 180.0 / Math.PI + 360.0) % 360.0);
         }
 
         public static Quaternion LookRotation(Vector3 forward)

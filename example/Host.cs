@@ -54,8 +54,8 @@ public static class Host
                 case "mouse":
                     Input.mousePosition = new Vector3(Number(words[1]), Number(words[2]), 0f);
                     break;
-                case "click" when Scenes.Buttons.Any(b => b.name == words[1] && b.button.activeInHierarchy):
-                    Scenes.Buttons.First(b => b.name == words[1] && b.button.activeInHierarchy).press();
+                case "click" when Scenes.Buttons.Where(b => b.name == words[1] && b.button.activeInHierarchy).Select(b => b.press).FirstOrDefault() is Action press:
+                    press();
                     break;
                 case "slider" when Scenes.Sliders.TryGetValue(words[1], out Slider slider) && slider.gameObject.activeInHierarchy:
                     slider.value = Number(words[2]);
@@ -92,12 +92,11 @@ public static class Host
             return "no scene";
         }
         Animator animator = Scenes.BirdAnimator;
-        float turn = (Quaternion.Inverse(Scenes.HeadRest) * Scenes.Head.localRotation).eulerAngles.y;
         EuphoriaController euphoria = EuphoriaController.instance;
         Material sky = RenderSettings.skybox;
         string bird = Invariant($"bird {Scenes.Bird.transform.position} grounded {animator.GetBool("Grounded")} move {animator.GetFloat("Move"):F2} speed {animator.GetFloat("Speed"):F2}")
             + (animator.GetBool("Jump") ? " jumped" : "") + (animator.GetBool("Dead") ? " dead" : "")
-            + Invariant($" head {(turn > 180f ? turn - 360f : turn):F0}");
+            + Invariant($" head {HeadTurn:F0}");
         string menus = (Scenes.PauseMenu.activeSelf ? " pause-menu" : "") + (Scenes.FadeMenu.activeSelf ? " fade-menu" : "")
             + (Scenes.FinishText.activeSelf ? " finish-text" : "");
         return bird
@@ -106,6 +105,18 @@ public static class Host
             + Invariant($" | fade {Scenes.Fade.color.a:F2}{menus} | hint {Scenes.Hint.color.a:F2}")
             + " | shown " + Names(Scenes.Levels.Append(Scenes.ZoneShown).Append(Scenes.ZoneHidden))
             + Invariant($" | platform {Scenes.Platform.transform.position} | music {music}");
+    }
+
+    /// <summary>
+    /// The head's turn from its rest pose, in degrees either way.
+    /// </summary>
+    public static float HeadTurn
+    {
+        get
+        {
+            float turn = (Quaternion.Inverse(Scenes.HeadRest) * Scenes.Head.localRotation).eulerAngles.y;
+            return turn > 180f ? turn - 360f : turn;
+        }
     }
 
     private static string Names(IEnumerable<GameObject> objects)

@@ -59,16 +59,16 @@ public class JobTests : Play
     {
         Start();
         Do("mouse 900 700", "frames 60");
-        float toCursor = HeadTurn;
+        float toCursor = Host.HeadTurn;
         Assert.True(toCursor > 10f);
 
         Do("mouse 100 700", "frames 60");
-        Assert.Equal(0f, HeadTurn, 0);
+        Assert.Equal(0f, Host.HeadTurn, 0);
 
         // Drop 1 lies ahead and below the head once the bird is near it.
         WalkTo(-1.5f);
         Do("frames 60");
-        Assert.True(HeadTurn < -10f);
+        Assert.True(Host.HeadTurn < -10f);
     }
 
     [Fact]

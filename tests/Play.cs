@@ -33,15 +33,6 @@ public abstract class Play : IDisposable
 
     protected static Vector3 Bird => Scenes.Bird.transform.position;
 
-    protected static float HeadTurn
-    {
-        get
-        {
-            float turn = (Quaternion.Inverse(Scenes.HeadRest) * Scenes.Head.localRotation).eulerAngles.y;
-            return turn > 180f ? turn - 360f : turn;
-        }
-    }
-
     /// <summary>
     /// Holds the axis until the bird passes z, then lets go.
     /// </summary>

@@ -61,12 +61,12 @@ public class RuleTests : Play
         Do("mouse 900 700");
         WalkTo(-1.5f);
         Do("frames 60");
-        Assert.True(HeadTurn < -10f);
+        Assert.True(Host.HeadTurn < -10f);
 
         // Drop 3 lies just behind the bird.
         WalkTo(-12.8f);
         Do("frames 60");
-        Assert.Equal(90f, Mathf.Abs(HeadTurn), 0);
+        Assert.Equal(90f, Mathf.Abs(Host.HeadTurn), 0);
     }
 
     // DropInteraction

@@ -51,11 +51,13 @@ namespace UnityEngine
             }
             Send(ordered, "LateUpdate");
             Input.down.Clear();
-            foreach (Object obj in doomed.ToList())
+            // OnDestroy may destroy more, such as a material, in the same frame.
+            while (doomed.Count > 0)
             {
+                Object obj = doomed[0];
+                doomed.RemoveAt(0);
                 DestroyNow(obj);
             }
-            doomed.Clear();
         }
 
         /// <summary>

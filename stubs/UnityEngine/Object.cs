@@ -191,7 +191,10 @@ namespace UnityEngine
         internal bool started;
         internal readonly List<IEnumerator> coroutines = new List<IEnumerator>();
 
-        internal int executionOrder => GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+        private int? order;
+
+        // Read once: the player loop sorts by it every frame.
+        internal int executionOrder => order ??= GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
 
         /// <summary>
         /// Runs the routine up to its first yield; the rest resumes once a frame after Update.

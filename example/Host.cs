@@ -114,7 +114,7 @@ public static class Host
     {
         get
         {
-            float turn = (Quaternion.Inverse(Scenes.HeadRest) * Scenes.Head.localRotation).eulerAngles.y;
+            float turn = (Quaternion.Inverse(Scenes.HeadRest) * Scenes.Head.localRotation).eulerAngles.z;
             return turn > 180f ? turn - 360f : turn;
         }
     }

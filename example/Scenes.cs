@@ -13,7 +13,7 @@ using UnityEngine.UI;
 public static class Scenes
 {
     public const int DropLayer = 8;
-    public static readonly Quaternion HeadRest = Quaternion.Euler(0f, 0f, 90f);
+    public static readonly Quaternion HeadRest = Quaternion.Euler(0f, -90f, -90f);
 
     // Buttons and sliders of the scene that is loaded, by the name the host gives them.
     public static readonly List<(string name, GameObject button, Action press)> Buttons = new List<(string, GameObject, Action)>();
@@ -78,14 +78,16 @@ public static class Scenes
         Set(footsteps, "footstepClips", new[] { Clip("step-1", 0.1f), Clip("step-2", 0.1f), Clip("step-3", 0.1f) });
         BirdLook look = Bird.AddComponent<BirdLook>();
         Set(look, "head", Head);
-        // The beak points ahead and a little up.
-        Set(look, "headLookAxis", new Vector3(0.5f, 0f, 1f));
+        // The head turns about its local Z, which the rest pose lays along the camera's view; the
+        // beak points ahead and a little up.
+        Set(look, "headLookAxis", new Vector3(-0.5f, 1f, 0f));
         Set(look, "dropLayer", (LayerMask)(1 << DropLayer));
 
-        // Ground with a gap between z -20 and -22, where the dead zone waits below.
+        // Ground with a gap between z -20 and -22, where the dead zone waits below, long enough to
+        // catch a bird that runs into the gap.
         Box("Ground 1", new Vector3(0f, -0.5f, -8f), new Vector3(2f, 1f, 24f), false);
         Box("Ground 2", new Vector3(0f, -0.5f, -33.5f), new Vector3(2f, 1f, 23f), false);
-        Box("Dead Zone", new Vector3(0f, -6f, -21f), new Vector3(4f, 2f, 2f), true).AddComponent<DeadZone>();
+        Box("Dead Zone", new Vector3(0f, -6f, -21f), new Vector3(4f, 2f, 10f), true).AddComponent<DeadZone>();
         Box("Finish", new Vector3(0f, 1f, -42f), new Vector3(2f, 3f, 1f), true).AddComponent<FinishTrigger>();
 
         Drops = new List<GameObject>();
@@ -165,7 +167,7 @@ public static class Scenes
         MainCamera(new Vector3(0f, 1f, -10f));
         Transform menuPoint = Make("Menu Point", new Vector3(0f, 1f, -10f)).transform;
         Transform optionsPoint = Make("Options Point", new Vector3(10f, 1f, -10f)).transform;
-        optionsPoint.rotation = Quaternion.Euler(0f, 90f, 0f);
+        optionsPoint.rotation = Quaternion.Euler(0f, -90f, 0f);
 
         GameObject canvas = Make("Canvas", Vector3.zero);
         AudioSettings audioSettings = Make("Audio Settings", Vector3.zero).AddComponent<AudioSettings>();

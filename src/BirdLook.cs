@@ -91,7 +91,7 @@ public class BirdLook : MonoBehaviour
     }
 
     /// <summary>
-    /// Rotates the head only about its rest-space Y axis, by the signed angle between the look axis
+    /// Rotates the head only about its rest-space Z axis, by the signed angle between the look axis
     /// and the target, clamped to ±maxLookAngle.
     /// </summary>
     private Quaternion GetTargetLocalRotation(Vector3 worldPoint)
@@ -105,7 +105,7 @@ public class BirdLook : MonoBehaviour
         // Переводим направление цели в пространство исходной, еще не повернутой головы.
         Vector3 localDirection = Quaternion.Inverse(defaultLocalRotation) * localTarget;
 
-        Vector3 planeNormal = Vector3.up;
+        Vector3 planeNormal = Vector3.forward;
 
         Vector3 referenceDirection = Vector3
             .ProjectOnPlane(headLookAxis, planeNormal)
@@ -115,7 +115,7 @@ public class BirdLook : MonoBehaviour
             .ProjectOnPlane(localDirection, planeNormal)
             .normalized;
 
-        // If the look axis or the target direction lies along local Y, there is no angle to
+        // If the look axis or the target direction lies along local Z, there is no angle to
         // measure, so the rest pose is kept.
         if (referenceDirection.sqrMagnitude < 0.001f ||
             targetDirection.sqrMagnitude < 0.001f)

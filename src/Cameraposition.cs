@@ -29,7 +29,7 @@ public class Cameraposition : MonoBehaviour
         {
             // At speed 4 and 60 fps, about 6.7% of the remaining distance is covered each frame.
             _camera.transform.position = Vector3.Lerp(_camera.transform.position, points[currentPoint].position, LerpSpeed * Time.deltaTime);
-            _camera.transform.rotation = Quaternion.Euler(Vector3.Lerp(_camera.transform.rotation.eulerAngles, points[currentPoint].rotation.eulerAngles, LerpSpeed * Time.deltaTime));
+            _camera.transform.rotation = Quaternion.Slerp(_camera.transform.rotation, points[currentPoint].rotation, LerpSpeed * Time.deltaTime);
         }
 
         // The back button shows at every point except index 0.

@@ -72,7 +72,6 @@ public class Character : MonoBehaviour
     private void Movement()
     {
         float horizontalInput = Input.GetAxisRaw("Horizontal");
-        verticalVelocity += gravity * Time.deltaTime;
 
         Vector3 motion = new Vector3(
             0f,

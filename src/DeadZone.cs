@@ -38,10 +38,11 @@ public class DeadZone : MonoBehaviour
     {
         if (IsPlayer(other))
         {
-            other.GetComponent<Character>().enabled = false;
-            other.GetComponent<BirdLook>().enabled = false;
-            other.GetComponent<PlayerFootsteps>().enabled = false;
-            other.GetComponentInChildren<Animator>().SetTrigger("Dead");
+            Component player = other.attachedRigidbody != null ? other.attachedRigidbody : other;
+            player.GetComponent<Character>().enabled = false;
+            player.GetComponent<BirdLook>().enabled = false;
+            player.GetComponent<PlayerFootsteps>().enabled = false;
+            player.GetComponentInChildren<Animator>().SetTrigger("Dead");
             playFade = true;
         }
     }

@@ -7,12 +7,14 @@ public class FinishTrigger : MonoBehaviour
         if (!IsPlayer(other))
             return;
 
-        // Stops movement, look and footsteps before the white fade starts.
-        other.GetComponent<Character>().enabled = false;
+        // Stops movement, look and footsteps before the white fade starts. They sit on the tagged
+        // Rigidbody's object when the collider is a child of it.
+        Component player = other.attachedRigidbody != null ? other.attachedRigidbody : other;
+        player.GetComponent<Character>().enabled = false;
 
-        other.GetComponent<BirdLook>().enabled = false;
+        player.GetComponent<BirdLook>().enabled = false;
 
-        other.GetComponent<PlayerFootsteps>().enabled = false;
+        player.GetComponent<PlayerFootsteps>().enabled = false;
 
         FadeControl.instance.FadeOn(true);
     }

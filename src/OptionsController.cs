@@ -26,14 +26,14 @@ public class OptionsController : MonoBehaviour
     {
         if (AudioSettings.instance != null)
         {
-            audioSettings.SetMusicVolume(set);
+            AudioSettings.instance.SetMusicVolume(set);
         }
     }
     public void SetEffectsVolume(float set)
     {
         if (AudioSettings.instance != null)
         {
-            audioSettings.SetEffectsVolume(set);
+            AudioSettings.instance.SetEffectsVolume(set);
         }
     }
 

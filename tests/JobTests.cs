@@ -40,7 +40,10 @@ public class JobTests : Play
         float pitch = float.Parse(Regex.Match(heard, @"Bird: jump \(pitch ([0-9.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         Assert.InRange(pitch, 0.8f, 1.1f);
 
-        Do("frames 60");
+        // The rise ends at frame 30; gravity alone brings the bird down from there.
+        Do("frames 35");
+        Assert.True(Bird.y > 0.5f);
+        Do("frames 25");
         Assert.Equal(0f, Bird.y, 2);
         Assert.True(Scenes.BirdAnimator.GetBool("Grounded"));
     }
@@ -254,7 +257,10 @@ public class JobTests : Play
         Start("MenuScene");
         Do("frames 1");
         Assert.False(Scenes.BackButton.activeSelf);
-        Do("click options", "frames 120");
+        // The options point lies a quarter turn to the left, so the camera turns left, not round.
+        Do("click options", "frames 10");
+        Assert.InRange(Quaternion.Angle(Quaternion.identity, Camera.main.transform.rotation), 10f, 90f);
+        Do("frames 110");
         Assert.Equal(10f, Camera.main.transform.position.x, 1);
         Assert.True(Scenes.BackButton.activeSelf);
         Do("click back", "frames 120");

@@ -34,9 +34,9 @@ public class RuleTests : Play
     {
         Start();
         new GameObject("Ceiling").AddComponent<BoxCollider>().transform.position = new Vector3(0f, 2f, 0f);
-        Do("frames 5", "key Space", "frames 6");
+        Do("frames 5", "key Space", "frames 5");
         Assert.Equal(0.5f, Bird.y, 2);
-        Do("frames 10");
+        Do("frames 15");
         Assert.Equal(0f, Bird.y, 2);
     }
 

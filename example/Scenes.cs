@@ -118,7 +118,7 @@ public static class Scenes
         Set(zone, "desabeledObject", new[] { ZoneHidden });
 
         Platform = Make("Platform", new Vector3(0f, -1.5f, 0f));
-        Set(Platform.AddComponent<TlatformPosition>(), "Character", Bird.transform);
+        Set(Platform.AddComponent<PlatformPosition>(), "Character", Bird.transform);
 
         GameObject canvas = Make("Canvas", Vector3.zero);
         PauseMenu = Make("Pause Menu", Vector3.zero, canvas);

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class TlatformPosition : MonoBehaviour
+public class PlatformPosition : MonoBehaviour
 {
 
     [Header("Components")]

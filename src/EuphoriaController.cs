@@ -245,7 +245,7 @@ public class EuphoriaController : MonoBehaviour
         // A drop during a running transition blends on from the current in-between values, so
         // nothing jumps.
         BeginTransition(currentProfile, true);
-        RefresScene(Level);
+        RefreshScene(Level);
     }
 
     [SerializeField] private GameObject[] LevelScene;
@@ -253,7 +253,7 @@ public class EuphoriaController : MonoBehaviour
     /// The element whose index equals the stage is shown and moved under the character on x/z,
     /// keeping its own height. All others are hidden.
     /// </summary>
-    void RefresScene(int num)
+    void RefreshScene(int num)
     {
         for(int i = 0; i < LevelScene.Length; i++)
         {
